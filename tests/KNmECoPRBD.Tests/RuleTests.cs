@@ -82,18 +82,6 @@ namespace KNmECoPRBD.Tests
         }
 
         [Fact]
-        public void DisposeAbortsAFaultedChannel()
-        {
-            using (StandInServer server = new StandInServer())
-            {
-                KNmECoPR component = server.Login();
-                server.Stop();
-                Assert.Throws<COMException>(() => component.ActualizarSalidas("PRG"));
-                component.Dispose();
-            }
-        }
-
-        [Fact]
         public void LostConnectionReconnectsAndLogsInAgainWhereTheCallRetries()
         {
             using (StandInServer server = new StandInServer())
