@@ -561,8 +561,10 @@ namespace KNmECoPRBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel. The previous one is not closed here, and the new one
-            // has no session until ProgramLogin runs.
+            // Each call replaces the channel. The previous one is released as Dispose does (aborted
+            // when faulted, as after a connection loss, else closed), and the new one has no session
+            // until ProgramLogin runs.
+            Dispose();
             com = new ServiceWrapper<IKNmECoPRWCF>(valueA, valueB).Channel;
         }
 

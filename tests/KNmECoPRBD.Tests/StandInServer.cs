@@ -47,10 +47,15 @@ namespace KNmECoPRBD.Tests
         {
             for (int i = 0; i < 300; i++)
             {
-                lock (lines) if (lines.Contains(line)) return;
+                if (Wrote(line)) return;
                 Thread.Sleep(50);
             }
             throw new TimeoutException("The stand-in did not write: " + line);
+        }
+
+        public bool Wrote(string line)
+        {
+            lock (lines) return lines.Contains(line);
         }
 
         /// <summary>Creates the component as the desktop client does and logs in.</summary>
