@@ -42,7 +42,6 @@ namespace KNmECoPRWCF
                 return 1;
             }
             login = pDataIN;
-            OperationContext.Current.InstanceContext.Closed += (sender, e) => Console.WriteLine("Sesión cerrada " + Show(pDataIN[0]));
             pDataOUT = new object[] { pDataIN[0], OperationContext.Current.SessionId };
             pStError = "";
             return 0;

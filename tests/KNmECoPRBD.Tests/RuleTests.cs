@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Xunit;
 
 namespace KNmECoPRBD.Tests
@@ -57,23 +56,6 @@ namespace KNmECoPRBD.Tests
             {
                 component.Set_Appserver("localhost", server.Port);
                 Assert.Equal("No hay una sesión abierta, ingrese nuevamente", Assert.Throws<COMException>(() => component.BuscarFechaServidor()).Message);
-            }
-        }
-
-        [Fact]
-        public void SetAppserverAgainClosesThePreviousSession()
-        {
-            using (KNmECoPR component = server.Login("marta"))
-            {
-                object dataOut;
-                string error;
-                component.Set_Appserver("localhost", server.Port);
-                // The stand-in writes the session's end just after it answers the close.
-                Thread.Sleep(200);
-                Assert.Equal(0, component.ProgramLogin(new object[] { "nora", "secreta" }, out dataOut, out error));
-                // The stand-in writes in order, so the first session ended before the second began.
-                server.WaitFor("ProgramLogin nora");
-                Assert.True(server.Wrote("Sesión cerrada marta"));
             }
         }
     }

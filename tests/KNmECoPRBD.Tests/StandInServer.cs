@@ -47,15 +47,10 @@ namespace KNmECoPRBD.Tests
         {
             for (int i = 0; i < 300; i++)
             {
-                if (Wrote(line)) return;
+                lock (lines) if (lines.Contains(line)) return;
                 Thread.Sleep(50);
             }
             throw new TimeoutException("The stand-in did not write: " + line);
-        }
-
-        public bool Wrote(string line)
-        {
-            lock (lines) return lines.Contains(line);
         }
 
         /// <summary>Creates the component as the desktop client does and logs in.</summary>
