@@ -11,7 +11,7 @@ namespace KNmECoPRBD
     [GuidAttribute("3DF337AF-BAC5-4A8C-B006-8A37CB3CCEB2")]
     public interface IKNmECoPR
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -527,8 +527,8 @@ namespace KNmECoPRBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KNmECoPR()
         {
@@ -543,7 +543,7 @@ namespace KNmECoPRBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin turns communication errors and timeouts into a return of 0, so a failed
             // replay does not re-enter this method. It does not raise either, so the caller's
             // single retry then runs on the new channel.
@@ -557,15 +557,15 @@ namespace KNmECoPRBD
         /// Stores the endpoint values so InicializaServer can rebuild the channel after a
         /// connection loss.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call replaces the channel. The previous one is released as Dispose does (aborted
             // when faulted, as after a connection loss, else closed), and the new one has no session
             // until ProgramLogin runs.
             Dispose();
-            com = new ServiceWrapper<IKNmECoPRWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmECoPRWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
