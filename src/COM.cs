@@ -150,7 +150,7 @@ namespace KNmECoPRBD
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -175,7 +175,7 @@ namespace KNmECoPRBD
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -187,7 +187,7 @@ namespace KNmECoPRBD
         /// Shared text appended to timeout and connection errors, telling the user the idle time
         /// was exceeded and to log in again.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string IdleTimeMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
@@ -206,7 +206,7 @@ namespace KNmECoPRBD
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -231,7 +231,7 @@ namespace KNmECoPRBD
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -255,7 +255,7 @@ namespace KNmECoPRBD
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -325,11 +325,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + Message);
+                throw new COMException(cex.GetType().FullName + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new COMException(tofe.GetType().FullName + Message);
+                throw new COMException(tofe.GetType().FullName + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -349,11 +349,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(cex.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -373,11 +373,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(cex.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -403,11 +403,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(cex.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -429,11 +429,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(cex.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
@@ -455,11 +455,11 @@ namespace KNmECoPRBD
             }
             catch (System.ServiceModel.CommunicationException cex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(cex.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (TimeoutException tofe)
             {
-                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tofe.GetType().FullName + "  " + IdleTimeMessage);
             }
             catch (Exception bfe)
             {
