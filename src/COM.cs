@@ -270,9 +270,8 @@ namespace KNmECoPRBD
                 // Keep the raw input before the cast so InicializaServer can replay the same login
                 // after a reconnect.
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 Object[] pDataOUT;
-                int returno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int returno = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return returno;
             }
@@ -389,13 +388,10 @@ namespace KNmECoPRBD
         {
             try
             {
-
-                object[] pDataINnew = (object[])pArrPrograma;
                 object[] pDataOUTnew;
-                com.BuscarPathProgramaArreglo(pDataINnew, pStParams, pStTipUsua, pStCodUsua, out pDataOUTnew);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTnew);
 
                 pDataOUT = pDataOUTnew;
-                return;
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -419,9 +415,7 @@ namespace KNmECoPRBD
         {
             try
             {
-                object[] pDataINnew = (object[])pDataIN;
-                int returno = com.GenerarRMT(pDataINnew);
-                return returno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -445,9 +439,7 @@ namespace KNmECoPRBD
         {
             try
             {
-                object[] pDataINnew = (object[])pDataIN;
-
-                com.AsignaEmpresa(pDataINnew);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -471,11 +463,9 @@ namespace KNmECoPRBD
         {
             try
             {
-                object[] pDataINnew = (object[])pDataIN;
-
                 object[] pObjOut;
 
-                int returno = com.EjecutarSQL(pDataINnew, out pObjOut, out pStError);
+                int returno = com.EjecutarSQL((object[])pDataIN, out pObjOut, out pStError);
 
                 pDataOUT = pObjOut;
 
@@ -489,29 +479,25 @@ namespace KNmECoPRBD
             {
                 InicializaServer();
 
-                object[] pDataINnew1 = (object[])pDataIN;
+                object[] pObjOut;
 
-                object[] pObjOut2;
+                int returno = com.EjecutarSQL((object[])pDataIN, out pObjOut, out pStError);
 
-                int returno2 = com.EjecutarSQL(pDataINnew1, out pObjOut2, out pStError);
+                pDataOUT = pObjOut;
 
-                pDataOUT = pObjOut2;
-
-                return returno2;
+                return returno;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                object[] pDataINnew1 = (object[])pDataIN;
+                object[] pObjOut;
 
-                object[] pObjOut2;
+                int returno = com.EjecutarSQL((object[])pDataIN, out pObjOut, out pStError);
 
-                int returno2 = com.EjecutarSQL(pDataINnew1, out pObjOut2, out pStError);
+                pDataOUT = pObjOut;
 
-                pDataOUT = pObjOut2;
-
-                return returno2;
+                return returno;
             }
             catch (Exception bfe)
             {
