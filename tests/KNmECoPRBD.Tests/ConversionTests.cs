@@ -4,12 +4,12 @@ using Xunit;
 
 namespace KNmECoPRBD.Tests
 {
-    /// <summary>The rules and error paths that the jobs rest on.</summary>
-    public class RuleTests : IClassFixture<StandInServer>
+    /// <summary>How arguments and server faults are converted on the way.</summary>
+    public class ConversionTests : IClassFixture<StandInServer>
     {
         readonly StandInServer server;
 
-        public RuleTests(StandInServer server)
+        public ConversionTests(StandInServer server)
         {
             this.server = server;
         }

@@ -4,13 +4,13 @@ using Xunit;
 
 namespace KNmECoPRBD.Tests
 {
-    /// <summary>One test a job: each call goes through KNmECoPR to the stand-in and back.</summary>
-    public class JobTests : IClassFixture<StandInServer>, IDisposable
+    /// <summary>Each call goes through KNmECoPR to the stand-in and back.</summary>
+    public class CallTests : IClassFixture<StandInServer>, IDisposable
     {
         readonly StandInServer server;
         readonly KNmECoPR component;
 
-        public JobTests(StandInServer server)
+        public CallTests(StandInServer server)
         {
             this.server = server;
             component = server.Login();
