@@ -34,6 +34,10 @@ namespace KNmECoPRBD.Tests
             process.OutputDataReceived += (sender, e) => { lock (lines) lines.Add(e.Data); };
             process.BeginOutputReadLine();
             WaitFor("Listening on net.tcp://localhost:" + Port + "/IKNmECoPRWCF");
+            // Mono's listener loses a connection that comes while the stand-in is closing its first
+            // session, so one session is opened, closed and given time to end before the tests.
+            Login().Dispose();
+            Thread.Sleep(500);
         }
 
         public void Stop()
